@@ -273,7 +273,7 @@ namespace SelvoVan.AlarmWatchManager
                 Rectangle screenSize = Screen.PrimaryScreen.WorkingArea;
                 // The window fills 80% of the primary working area, e.g. 1920x1040 gives 1536x832.
                 Size = new Size((int)(screenSize.Width * 0.8), (int)(screenSize.Height * 0.8));
-                this.CenterToParent();
+                this.CenterToScreen();
                 formSettings.Initialized = true;
             }
 
@@ -332,9 +332,10 @@ namespace SelvoVan.AlarmWatchManager
             }
 
             string awpiConfigurationControlObjectDirectory = (string) state;
-            // The status label is shown only while discovery runs and is hidden again afterwards,
+            Program.SetCurrentCulture();
+            // The progress bar is shown only while discovery runs and is hidden again afterwards,
             // whether discovery succeeds or fails.
-            SetToolStripItemVisibility(toolStripStatusLabel, true );
+            SetToolStripItemVisibility(toolStripProgressBar, true );
             SetToolStripStatusLabel(ResourcesAlarmWatchManager.AWPIConfigurationControlObjectDiscoveryStartingMessage);
 
             try
@@ -351,7 +352,7 @@ namespace SelvoVan.AlarmWatchManager
                 SetToolStripStatusLabel(String.Format(ResourcesAlarmWatchManager.AWPIConfigurationControlObjectDiscoveryErrorMessage,ex.Message) );
             }
 
-            SetToolStripItemVisibility( toolStripStatusLabel,false );
+            SetToolStripItemVisibility( toolStripProgressBar,false );
         }
 
         #region File Menu Events
@@ -659,18 +660,17 @@ namespace SelvoVan.AlarmWatchManager
         [DefaultSettingValue("200")]
         public int MainSplitterDistance
         {
-            // The indexer key must match the key used in the setter, or the value reads back as
-            // the default.
-            get { return (int)this["mainSplitterDistance"]; }
-            set { this["mainSplitterDistance"] = value; }
+            // A settings value is keyed by its property's name.
+            get { return (int)this["MainSplitterDistance"]; }
+            set { this["MainSplitterDistance"] = value; }
         }
 
         [UserScopedSetting]
         [DefaultSettingValue("false")]
         public bool Initialized
         {
-            get { return (bool)this["initialized"]; }
-            set { this["initialized"] = value; }
+            get { return (bool)this["Initialized"]; }
+            set { this["Initialized"] = value; }
         }
     }
 }
