@@ -82,10 +82,17 @@ namespace SelvoVan.AlarmWatchManager.Tests
             });
         }
 
-        // The main window logged in as the administrator, once the discovery has ended.
-        static FormAlarmWatchManager Start(string directory)
+        // The main window, logged in as the administrator or with the login cancelled, once the discovery has ended.
+        static FormAlarmWatchManager Start(string directory, bool login = true)
         {
-            Login("admin", "admin");
+            if (login)
+            {
+                Login("admin", "admin");
+            }
+            else
+            {
+                Answer(DialogResult.Cancel);
+            }
             FormAlarmWatchManager form = new FormAlarmWatchManager(directory);
             for (int i = 0; i < 200 && Get<ToolStripItem>(form, "toolStripProgressBar").Available; i++)
             {
@@ -152,8 +159,7 @@ namespace SelvoVan.AlarmWatchManager.Tests
         [Fact]
         public void CancelledLoginHidesThePaneUntilFileLogin()
         {
-            Answer(DialogResult.Cancel);
-            using (FormAlarmWatchManager form = new FormAlarmWatchManager(pluginDirectory))
+            using (FormAlarmWatchManager form = Start(pluginDirectory, false))
             {
                 form.Show();
                 Assert.False(Get<SplitContainer>(form, "splitContainerMain").Visible);
