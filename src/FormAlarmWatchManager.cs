@@ -104,12 +104,18 @@ namespace SelvoVan.AlarmWatchManager
             // parent rather than the node that no longer exists.
             selectedNode = e.ParentNodeId;
             // The response is handled by the callback, which may run off the UI thread.
-            // UpdateTreeView marshals for that case.
+            // The callback marshals for that case.
             administrationQueue.RemoveAWPIObject(RemoveAWPIObjectResponseReceived, e.UniqueId);
         }
 
         private void RemoveAWPIObjectResponseReceived(RemoveAWPIObjectResponseMessage responseMessage)
         {
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new GenericDelegate<RemoveAWPIObjectResponseMessage>(RemoveAWPIObjectResponseReceived), responseMessage);
+                return;
+            }
+
             // The dirty flag is cleared before the rebuild so the removed node's pending edits do
             // not mark the new tree as changed.
             alarmWatchSystemTreeView.Dirty = false;
@@ -201,6 +207,12 @@ namespace SelvoVan.AlarmWatchManager
 
         private void configurationView_OnSettingsApplied(object sender, EventArgs e)
         {
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new SettingsAppliedEvent(configurationView_OnSettingsApplied), sender, e);
+                return;
+            }
+
             alarmWatchSystemTreeView.Dirty = false;
             // After an apply the whole tree is rebuilt so names or children changed by the apply
             // are shown.
@@ -369,8 +381,10 @@ namespace SelvoVan.AlarmWatchManager
         
         private void aboutToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            HelpForm helpForm = new HelpForm(this.Icon,ResourcesAlarmWatchManager.HelpCaption,ResourcesAlarmWatchManager.HelpProduct,ResourcesAlarmWatchManager.HelpVersion,"Copyright © 2009 Honeywell International Inc.",ResourcesAlarmWatchManager.HelpBuildNumber);
-            helpForm.ShowDialog();
+            using (HelpForm helpForm = new HelpForm(this.Icon,ResourcesAlarmWatchManager.HelpCaption,ResourcesAlarmWatchManager.HelpProduct,ResourcesAlarmWatchManager.HelpVersion,"Copyright © 2009 Honeywell International Inc.",ResourcesAlarmWatchManager.HelpBuildNumber))
+            {
+                helpForm.ShowDialog();
+            }
         }
 
 
@@ -381,8 +395,10 @@ namespace SelvoVan.AlarmWatchManager
 
             if (user != null)
             {
-                FormChangePassword formChangePassword = new FormChangePassword(administrationQueue, user);
-                formChangePassword.ShowDialog();
+                using (FormChangePassword formChangePassword = new FormChangePassword(administrationQueue, user))
+                {
+                    formChangePassword.ShowDialog();
+                }
             }
         }
 

@@ -246,6 +246,21 @@ namespace SelvoVan.AlarmWatchManager.Tests
                 Call(tree, "removeToolStripMenuItem_Click", null, EventArgs.Empty);
                 Assert.Equal(Guid.Empty, tree.SelectedNodeGuid);
                 Assert.Equal(new[] { "Warehouse" }, new AdministrationQueue("localhost").GetAlarmWatchSystem().AWPIObjects.Select(o => o.Name));
+                // The server answers on its own thread.
+                form.Show();
+                Tree(form).SelectedNode = Tree(form).Nodes[0].Nodes[0];
+                NameBox(form).Text = "Store";
+                Exception error = null;
+                Control.CheckForIllegalCrossThreadCalls = true;
+                Thread server = new Thread(() =>
+                {
+                    try { Call(form, "RemoveAWPIObjectResponseReceived", new RemoveAWPIObjectResponseMessage()); }
+                    catch (Exception e) { error = e; }
+                });
+                server.Start();
+                while (server.IsAlive) Application.DoEvents();
+                Control.CheckForIllegalCrossThreadCalls = false;
+                Assert.Null(error);
             }
         }
 
